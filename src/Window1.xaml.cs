@@ -68,7 +68,7 @@ namespace sigPlus_wpfDemo
             // Extracting LCD size information - INT16 to INT32 conversion
             lcdSize = axSigPlus1.GetLCDSize();
             // GetLCDSize packs width in the low 16 bits and height in the high 16 bits. For
-            // example, a packed value of 0x00400F0 gives lcdX 240 and lcdY 64.
+            // example, a packed value of 0x004000F0 gives lcdX 240 and lcdY 64.
             lcdX = lcdSize & 0xFFFF;
             lcdY = (lcdSize >> 16) & 0xFFFF;
 
