@@ -1,6 +1,7 @@
 using System;
 using System.Configuration;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Controls;
 using Microsoft.Win32;
@@ -25,6 +26,12 @@ namespace sigPlus_wpfDemo
         /// </summary>
         private Int32 lcdX, lcdY, lcdSize, screen;
         private string data, data2;
+
+        /// <summary>
+        /// Frees a GDI bitmap handle made by GetHbitmap.
+        /// </summary>
+        [DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr hObject);
     
         public Window1()
         {
@@ -38,6 +45,12 @@ namespace sigPlus_wpfDemo
 
         private void cmdStart_Click(object sender, System.Windows.RoutedEventArgs e)
         {
+            // The handles from an earlier Start are freed before new ones replace them.
+            DeleteObject(sign);
+            DeleteObject(ok);
+            DeleteObject(clear);
+            DeleteObject(please);
+
             System.Drawing.Bitmap signBitmap = new System.Drawing.Bitmap(AppDomain.CurrentDomain.BaseDirectory + "\\Sign.bmp");
             System.Drawing.Bitmap okBitmap = new System.Drawing.Bitmap(AppDomain.CurrentDomain.BaseDirectory + "\\OK.bmp");
             System.Drawing.Bitmap clearBitmap = new System.Drawing.Bitmap(AppDomain.CurrentDomain.BaseDirectory + "\\CLEAR.bmp");
@@ -47,6 +60,12 @@ namespace sigPlus_wpfDemo
             ok = okBitmap.GetHbitmap();
             clear = clearBitmap.GetHbitmap();
             please = pleaseBitmap.GetHbitmap();
+
+            // GetHbitmap makes its own copy, so the bitmaps themselves are no longer needed.
+            signBitmap.Dispose();
+            okBitmap.Dispose();
+            clearBitmap.Dispose();
+            pleaseBitmap.Dispose();
 
             // Set tablet to active - this puts the LCD screen on the pad under
             // the control of the software.
