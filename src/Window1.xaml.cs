@@ -204,7 +204,7 @@ namespace sigPlus_wpfDemo
             {
                 if (screen == 1)
                 {
-                    short count = 0;
+                    short locY;
                     string sentence;
                     string subSentence;
                     int strLength, strWidth;
@@ -228,7 +228,7 @@ namespace sigPlus_wpfDemo
                     words = data2.Split(' ');
                     sentence = "";
                     subSentence = "";
-                    count = 0;
+                    locY = 0;
 
                     // Word wrapping the manual way!
                     for (int i = 0; i < words.Length; i++)
@@ -257,14 +257,14 @@ namespace sigPlus_wpfDemo
                         }
                         else
                         {
-                            axSigPlus1.LCDWriteString(0, 2, 0, count, 5, 5, 0, sentence);
+                            axSigPlus1.LCDWriteString(0, 2, 0, locY, 5, 5, 0, sentence);
 
                             subSentence = "";
                             sentence = "";
 
                             short strHeight = (short)((strLength >> 16) & 0xFFFF);
 
-                            count += strHeight;
+                            locY += strHeight;
 
                             i--;
                         }
@@ -272,7 +272,7 @@ namespace sigPlus_wpfDemo
 
                     if (sentence != "")
                     {
-                        axSigPlus1.LCDWriteString(0, 2, 0, count, 5, 5, 0, sentence);
+                        axSigPlus1.LCDWriteString(0, 2, 0, locY, 5, 5, 0, sentence);
                     }
 
                     // Prepare hotspots and LCD buttons
@@ -329,7 +329,7 @@ namespace sigPlus_wpfDemo
                 }
                 else if (screen == 2)
                 {
-                    short count;
+                    short locY;
                     string sentence;
                     string subSentence;
                     int strLength, strWidth;
@@ -353,7 +353,7 @@ namespace sigPlus_wpfDemo
                     words = data.Split(' ');
                     sentence = "";
                     subSentence = "";
-                    count = 0;
+                    locY = 0;
 
                     // Word wrapping the manual way!
                     for (int i = 0; i < words.Length; i++)
@@ -379,14 +379,14 @@ namespace sigPlus_wpfDemo
                         }
                         else
                         {
-                            axSigPlus1.LCDWriteString(0, 2, 0, count, 5, 5, 0, sentence);
+                            axSigPlus1.LCDWriteString(0, 2, 0, locY, 5, 5, 0, sentence);
 
                             subSentence = "";
                             sentence = "";
 
                             short strHeight = (short)((strLength >> 16) & 0xFFFF);
 
-                            count += strHeight;
+                            locY += strHeight;
 
                             i--;
                         }
@@ -394,7 +394,7 @@ namespace sigPlus_wpfDemo
 
                     if (sentence != "")
                     {
-                        axSigPlus1.LCDWriteString(0, 2, 0, count, 5, 5, 0, sentence);
+                        axSigPlus1.LCDWriteString(0, 2, 0, locY, 5, 5, 0, sentence);
                     }
 
                     // Prepare hotspots and LCD buttons
