@@ -415,7 +415,7 @@ namespace sigPlus_wpfDemo
                 axSigPlus1.LCDRefresh(2, 0, 0, 240, 64);
                 axSigPlus1.ClearTablet();
             }
-            else if (axSigPlus1.KeyPadQueryHotSpot(3) > 0) // "Continue" button clicked
+            else if (axSigPlus1.KeyPadQueryHotSpot(3) > 0) // "OK" button clicked/tapped
             {
                 axSigPlus1.ClearSigWindow(1);
 
